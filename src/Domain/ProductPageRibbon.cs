@@ -1,0 +1,9 @@
+namespace ObneRia.Nop.Plugins.ProductRibbons.Domain
+{
+    /// <summary>
+    /// Stored in its own table; see NameCompatibility.
+    /// </summary>
+    public class ProductPageRibbon : BasePageRibbon
+    {
+    }
+}
