@@ -1,0 +1,2 @@
+// Stand-in for the maker's framework libraries; filled in below.
+namespace ObneRia.Nop.Framework;
