@@ -143,3 +143,14 @@ namespace Nop.Web.Framework.Validators
         }
     }
 }
+
+namespace Nop.Web.Framework.Mvc.Routing
+{
+    using Microsoft.AspNetCore.Routing;
+
+    /// <summary>A plug-in's routes, registered by the host at start.</summary>
+    public interface IRouteProvider
+    {
+        void RegisterRoutes(IEndpointRouteBuilder endpointRouteBuilder);
+    }
+}
