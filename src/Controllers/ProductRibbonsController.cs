@@ -23,7 +23,7 @@ using ObneRia.Nop.Conditions.Services;
 using ObneRia.Nop.Framework.Controllers;
 using ObneRia.Nop.Plugins.ProductRibbons.Domain;
 using ObneRia.Nop.Plugins.ProductRibbons.Extensions;
-using ObneRia.Nop.Plugins.ProductRibbons.Infrastructure;
+using Constants = ObneRia.Nop.Plugins.ProductRibbons.Infrastructure.Constants;
 using ObneRia.Nop.Plugins.ProductRibbons.Models;
 using ObneRia.Nop.Plugins.ProductRibbons.Services;
 using ObneRia.Nop.Plugins.ProductRibbons.TokenManager;
@@ -234,7 +234,7 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Controllers
             {
                 var productSpecific = new Conditions.Domain.FakeEntity.ProductSpecification(product);
 
-                var entities = new List<Nop.Core.BaseEntity>
+                var entities = new List<BaseEntity>
                     {
                         customer,
                         product,

@@ -1,6 +1,7 @@
 namespace ObneRia.Nop.Plugins.ProductRibbons.Services
 {
     using System.Collections.Generic;
+    using System.Threading.Tasks;
     using ObneRia.Nop.Plugins.ProductRibbons.Domain;
 
     public interface IProductRibbonService
@@ -8,25 +9,25 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Services
         /// <summary>
         /// Saves a ribbon together with its category-page and product-page settings as one call.
         /// </summary>
-        void InsertProductRibbon(ProductRibbon productRibbon, CategoryPageRibbon categoryPageRibbon, ProductPageRibbon productPageRibbon);
-        void UpdateProductRibbon(ProductRibbon productRibbon, CategoryPageRibbon categoryPageRibbon, ProductPageRibbon productPageRibbon);
+        Task InsertProductRibbonAsync(ProductRibbon productRibbon, CategoryPageRibbon categoryPageRibbon, ProductPageRibbon productPageRibbon);
+        Task UpdateProductRibbonAsync(ProductRibbon productRibbon, CategoryPageRibbon categoryPageRibbon, ProductPageRibbon productPageRibbon);
         /// <summary>
         /// Overload that updates only the ribbon itself, leaving both page settings untouched.
         /// </summary>
-        void UpdateProductRibbon(ProductRibbon productRibbon);
-        void DeleteProductRibbon(ProductRibbon productRibbon);
-        List<ProductRibbon> GetAllProductRibbons();
-        List<ProductRibbon> GetAllAvailableProductRibbons();
-        ProductRibbon GetProductRibbonById(int productRibbonId);
-        CategoryPageRibbon GetCategoryPageRibbonByProductRibbonId(int productRibbonId);
-        ProductPageRibbon GetProductPageRibbonByProductRibbonId(int productRibbonId);
+        Task UpdateProductRibbonAsync(ProductRibbon productRibbon);
+        Task DeleteProductRibbonAsync(ProductRibbon productRibbon);
+        Task<List<ProductRibbon>> GetAllProductRibbonsAsync();
+        Task<List<ProductRibbon>> GetAllAvailableProductRibbonsAsync();
+        Task<ProductRibbon> GetProductRibbonByIdAsync(int productRibbonId);
+        Task<CategoryPageRibbon> GetCategoryPageRibbonByProductRibbonIdAsync(int productRibbonId);
+        Task<ProductPageRibbon> GetProductPageRibbonByProductRibbonIdAsync(int productRibbonId);
 
-        void InsertRibbonPicture(RibbonPicture ribbonPicture);
-        void DeleteRibbonPicture(RibbonPicture ribbonPicture);
-        List<RibbonPicture> GetAllRibbonPictures();
+        Task InsertRibbonPictureAsync(RibbonPicture ribbonPicture);
+        Task DeleteRibbonPictureAsync(RibbonPicture ribbonPicture);
+        Task<List<RibbonPicture>> GetAllRibbonPicturesAsync();
         /// <summary>
         /// The id is nullable, so callers may pass null when a ribbon has no picture.
         /// </summary>
-        RibbonPicture GetRibbonPictureById(int? ribbonPictureId);
+        Task<RibbonPicture> GetRibbonPictureByIdAsync(int? ribbonPictureId);
     }
 }

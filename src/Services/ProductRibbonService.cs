@@ -8,7 +8,6 @@
  */
 using Nop.Core;
 using Nop.Core.Caching;
-using Nop.Core.Domain.Common;
 using Nop.Core.Events;
 using Nop.Data;
 using Nop.Services.Configuration;

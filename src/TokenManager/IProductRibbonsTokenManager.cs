@@ -7,6 +7,6 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.TokenManager
     /// </summary>
     public interface IProductRibbonsTokenManager
     {
-        string GetRibbonTextDataString(Product product, string ribbonTextTemplateString);
+        System.Threading.Tasks.Task<string> GetRibbonTextDataStringAsync(Product product, string ribbonTextTemplateString);
     }
 }

@@ -1,6 +1,7 @@
 namespace ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Factories
 {
     using System.Collections.Generic;
+    using System.Threading.Tasks;
     using ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Models;
 
     /// <summary>
@@ -8,7 +9,7 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Factories
     /// </summary>
     public interface IProductRibbonModelFactory
     {
-        IList<ProductRibbonAdminModel> PrepareListModel();
-        IList<RibbonPictureModel> PrepareRibbonPictureModels();
+        Task<IList<ProductRibbonAdminModel>> PrepareListModelAsync();
+        Task<IList<RibbonPictureModel>> PrepareRibbonPictureModelsAsync();
     }
 }
