@@ -133,9 +133,8 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Controllers
         {
             if (!this.ModelState.IsValid)
             {
-                // Invalid input is not kept; the redirect reloads the form from the stored
-                // settings.
-                return this.RedirectToAction("Settings");
+                // The posted form is shown again with its errors.
+                return this.View("Settings", model);
             }
 
             // Enable / Diable plugin
