@@ -183,9 +183,8 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.TokenManager
 
 			if (specialPriceEndDate.HasValue)
 			{
-				// The current time is taken in the store's default time zone before it is
-				// subtracted from the end date.
-				var now = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, _dateTimeHelper.DefaultStoreTimeZone);
+				// The end date is in UTC, so the current UTC time is subtracted from it.
+				var now = DateTime.UtcNow;
 				TimeSpan specialPriceExpireDate = (TimeSpan)(specialPriceEndDate.Value - now);
 
 				var days = (int)specialPriceExpireDate.TotalDays;

@@ -112,6 +112,48 @@ public class RuleTests(HostFixture host)
     }
 
     [Fact]
+    public async Task Expires_in_counts_from_utc_whatever_the_store_time_zone()
+    {
+        var zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "Pacific/Honolulu");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            var text = await host.WithAsync(async sp => await sp.GetRequiredService<IProductRibbonsTokenManager>().GetRibbonTextDataStringAsync(
+                await sp.GetRequiredService<IProductService>().GetProductByIdAsync(2), Tokens.TokenSpecialPriceExpiresIn));
+            Assert.StartsWith("2 ", text);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
+    }
+
+    [Fact]
+    public async Task Create_stores_no_picture_as_null()
+    {
+        await host.ResetRibbonsAsync();
+        await host.PostFormAsync("/Admin/ProductRibbonsAdmin/Create", ("RibbonGeneralInformation.Name", "No picture"),
+            ("CategoryPageRibbon.PictureId", "0"), ("ProductPageRibbon.PictureId", "0"));
+        await host.WithAsync(async sp =>
+        {
+            var service = sp.GetRequiredService<IProductRibbonService>();
+            var id = Assert.Single(await service.GetAllProductRibbonsAsync()).Id;
+            Assert.Null((await service.GetCategoryPageRibbonByProductRibbonIdAsync(id)).PictureId);
+            Assert.Null((await service.GetProductPageRibbonByProductRibbonIdAsync(id)).PictureId);
+        });
+    }
+
+    [Fact]
+    public async Task Create_with_an_empty_name_shows_the_positions_again()
+    {
+        var response = await host.PostFormAsync("/Admin/ProductRibbonsAdmin/Create", ("RibbonGeneralInformation.Name", ""));
+        var html = await response.Content.ReadAsStringAsync();
+        Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(html, "<option[^>]*>center</option>").Count);
+    }
+
+    [Fact]
     public async Task Validator_requires_a_name()
     {
         var results = await host.WithAsync(async sp =>

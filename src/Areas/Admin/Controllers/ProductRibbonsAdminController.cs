@@ -206,21 +206,23 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Controllers
             // Create view.
             if (string.IsNullOrEmpty(productRibbonModel.RibbonGeneralInformation.Name))
             {
+                productRibbonModel.CategoryPageRibbon.AvailablePositions = this.GetAvailablePositions();
+                productRibbonModel.ProductPageRibbon.AvailablePositions = this.GetAvailablePositions();
                 return this.View("Create", productRibbonModel);
             }
 
             ProductRibbon productRibbonGeneralInformation = productRibbonModel.RibbonGeneralInformation.ToEntity();
 
             CategoryPageRibbon categoryPageRibbon = productRibbonModel.CategoryPageRibbon.ToEntity();
-            if (productRibbonModel.CategoryPageRibbon.PictureId is not null and 0)
+            if (categoryPageRibbon.PictureId is not null and 0)
             {
-                productRibbonModel.CategoryPageRibbon.PictureId = null;
+                categoryPageRibbon.PictureId = null;
             }
 
             ProductPageRibbon productPageRibbon = productRibbonModel.ProductPageRibbon.ToEntity();
-            if (productRibbonModel.ProductPageRibbon.PictureId is not null and 0)
+            if (productPageRibbon.PictureId is not null and 0)
             {
-                productRibbonModel.ProductPageRibbon.PictureId = null;
+                productPageRibbon.PictureId = null;
             }
             // All three records are inserted in one service call; afterwards the general record
             // carries the new Id used for the redirect to Edit.
