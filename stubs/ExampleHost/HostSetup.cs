@@ -1,5 +1,5 @@
-// Example host: the host's own tables, its seed data (store, language, currency, an administrator,
-// a category and products) and the plug-in install/uninstall bookkeeping.
+// Example host: the host's own tables, its seed data (store, language and its own resources, currency,
+// an administrator, a category and products) and the plug-in install/uninstall bookkeeping.
 using Nop.Core.Configuration;
 using Nop.Core.Domain.Catalog;
 using Nop.Core.Domain.Configuration;
@@ -36,7 +36,10 @@ public static class HostSetup
         if (stores.Table.Any())
             return;
         await stores.InsertAsync(new Store { Name = "Example store", Url = "http://localhost:5000/" });
-        await services.GetRequiredService<IRepository<Language>>().InsertAsync(new Language { Name = "English", LanguageCulture = "en-US", UniqueSeoCode = "en" });
+        var language = new Language { Name = "English", LanguageCulture = "en-US", UniqueSeoCode = "en" };
+        await services.GetRequiredService<IRepository<Language>>().InsertAsync(language);
+        foreach (var (name, value) in new[] { ("Admin.Configuration.Updated", "The settings have been saved."), ("Admin.Catalog.Products.Fields.LimitedToStores", "Limited to stores") })
+            await services.GetRequiredService<IRepository<LocaleStringResource>>().InsertAsync(new LocaleStringResource { LanguageId = language.Id, ResourceName = name, ResourceValue = value });
         await services.GetRequiredService<IRepository<Currency>>().InsertAsync(new Currency { Name = "US Dollar", CurrencyCode = "USD", DisplayLocale = "en-US" });
         var admin = new Customer { Username = "admin", Email = "admin@example.com" };
         await services.GetRequiredService<IRepository<Customer>>().InsertAsync(admin);

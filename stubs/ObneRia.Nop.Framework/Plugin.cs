@@ -1,8 +1,11 @@
 // Stand-in for the maker's ObneRia.Nop.Framework library: the admin widget plug-in base with its
-// install/uninstall flow and warnings, and the menu item and warnings types it uses.
+// install/uninstall flow (with the import of the plug-in's resource file) and warnings, and the menu item and warnings types it uses.
 using Microsoft.Extensions.DependencyInjection;
 using Nop.Core;
+using System.Xml.Linq;
 using Nop.Core.Configuration;
+using Nop.Core.Domain.Localization;
+using Nop.Data;
 using Nop.Core.Infrastructure;
 using Nop.Data.Migrations;
 using Nop.Services.Cms;
@@ -28,7 +31,7 @@ namespace ObneRia.Nop.Framework.Plugin
 
     /// <summary>
     /// Installs a plug-in: runs its assembly's migrations up, stores its settings classes with
-    /// their defaults and then the plug-in's own steps; uninstall runs them in reverse.
+    /// their defaults, imports its folder's Resources.xml and then runs the plug-in's own steps; uninstall runs them in reverse.
     /// </summary>
     public abstract class BaseAdminWidgetPluginnorveRia(IList<MenuItemnorveRia> menuItems, string resourceName, string systemName,
         bool isTrialVersion, string urlInStore) : BasePlugin, IWidgetPlugin
@@ -52,7 +55,30 @@ namespace ObneRia.Nop.Framework.Plugin
                 var save = typeof(ISettingService).GetMethods().First(m => m.Name == nameof(ISettingService.SaveSettingAsync) && m.GetParameters().Length == 2);
                 await (Task)save.MakeGenericMethod(type).Invoke(settingService, [Activator.CreateInstance(type), 0]);
             }
+            await ImportResourcesAsync();
             await InstallAdditionalSettingsAsync();
+        }
+
+        /// <summary>Adds or updates each resource of Plugins/&lt;system name&gt;/Resources.xml for the store's language.</summary>
+        private async Task ImportResourcesAsync()
+        {
+            var file = EngineContext.Current.Resolve<INopFileProvider>().MapPath($"~/Plugins/{SystemName}/Resources.xml");
+            if (!File.Exists(file))
+                return;
+            var languageId = (await EngineContext.Current.Resolve<IWorkContext>().GetWorkingLanguageAsync()).Id;
+            var repository = EngineContext.Current.Resolve<IRepository<LocaleStringResource>>();
+            foreach (var element in XDocument.Load(file).Root.Elements("LocaleResource"))
+            {
+                var name = (string)element.Attribute("Name");
+                var resource = repository.Table.FirstOrDefault(r => r.LanguageId == languageId && r.ResourceName == name);
+                if (resource is null)
+                    await repository.InsertAsync(new LocaleStringResource { LanguageId = languageId, ResourceName = name, ResourceValue = (string)element.Element("Value") });
+                else
+                {
+                    resource.ResourceValue = (string)element.Element("Value");
+                    await repository.UpdateAsync(resource);
+                }
+            }
         }
 
         public override async Task UninstallAsync()

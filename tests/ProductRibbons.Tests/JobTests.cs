@@ -96,7 +96,9 @@ public class JobTests(HostFixture host)
     [Fact]
     public async Task Settings_are_shown_saved_and_an_invalid_post_shows_errors()
     {
-        Assert.Contains("name=\"ProductBoxSelector\"", await host.Client.GetStringAsync("/Admin/ProductRibbonsAdmin/Settings"));
+        var page = await host.Client.GetStringAsync("/Admin/ProductRibbonsAdmin/Settings");
+        Assert.Contains("name=\"ProductBoxSelector\"", page);
+        Assert.Contains(">Product box selector</label>", page);
 
         var response = await host.PostFormAsync("/Admin/ProductRibbonsAdmin/Settings", ("Enabled", "true"), ("ProductBoxSelector", ".box-test"),
             ("ProductBoxPictureContainerSelector", ".picture-test"), ("ActiveStoreScopeConfiguration", "0"));
@@ -144,7 +146,7 @@ public class JobTests(HostFixture host)
 
         var response = await host.PostFormAsync("/Admin/ProductRibbonsAdmin/Create", RibbonForm(""));
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-        Assert.Contains("Name.Required", await response.Content.ReadAsStringAsync());
+        Assert.Contains("Please enter a name.", await response.Content.ReadAsStringAsync());
         Assert.Equal(0, Scalar("select count(*) from SS_PR_ProductRibbon"));
 
         response = await host.PostFormAsync("/Admin/ProductRibbonsAdmin/Create", RibbonForm("Created", ("save-continue", "")));

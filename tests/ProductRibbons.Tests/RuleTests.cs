@@ -104,7 +104,7 @@ public class RuleTests(HostFixture host)
         Assert.Equal("$3.00 20%", await ReplaceAsync(1, $"{Tokens.TokenOldPriceNewPriceDiffValue} {Tokens.TokenOldPriceNewPriceDiffPercentage}"));
         Assert.Equal("$5.00 17%", await ReplaceAsync(2, $"{Tokens.TokenMaxDiscountValue} {Tokens.TokenMaxDiscountPercentage}"));
         Assert.Equal("$0.00 0%", await ReplaceAsync(1, $"{Tokens.TokenMaxDiscountValue} {Tokens.TokenMaxDiscountPercentage}"));
-        Assert.Equal("2 ObneRia.ProductRibbons.Admin.SpecialPriceTokenExpiresIn.Days", await ReplaceAsync(2, Tokens.TokenSpecialPriceExpiresIn));
+        Assert.Equal("Ends in 2 days", await ReplaceAsync(2, $"Ends in {Tokens.TokenSpecialPriceExpiresIn}"));
         Assert.Equal("ends ", await ReplaceAsync(1, $"ends {Tokens.TokenSpecialPriceExpiresIn}"));
         Assert.Equal("${unknown} 7", await ReplaceAsync(1, "${unknown} ${product-quantity}"));
         Assert.Equal("", await ReplaceAsync(1, ""));
@@ -161,7 +161,7 @@ public class RuleTests(HostFixture host)
             var validator = sp.GetRequiredService<IValidator<ProductRibbonGeneralInformationModel>>();
             return (await validator.ValidateAsync(new ProductRibbonGeneralInformationModel()), await validator.ValidateAsync(new ProductRibbonGeneralInformationModel { Name = "x" }));
         });
-        Assert.Equal("ObneRia.ProductRibbons.Admin.Settings.ProductRibbon.ProductRibbonGeneralInformation.Name.Required", Assert.Single(results.Item1.Errors).ErrorMessage);
+        Assert.Equal("Please enter a name.", Assert.Single(results.Item1.Errors).ErrorMessage);
         Assert.True(results.Item2.IsValid);
     }
 

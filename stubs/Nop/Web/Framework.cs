@@ -8,6 +8,8 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.Extensions.DependencyInjection;
 using Nop.Core;
+using Nop.Core.Infrastructure;
+using Nop.Services.Localization;
 using Nop.Web.Framework.Models;
 
 namespace Nop.Web.Framework.Controllers
@@ -48,6 +50,9 @@ namespace Nop.Web.Framework.Mvc.ModelBinding
     public class NopResourceDisplayNameAttribute(string resourceKey) : DisplayNameAttribute(resourceKey)
     {
         public string ResourceKey { get; } = resourceKey;
+
+        public override string DisplayName =>
+            EngineContext.Current.Resolve<ILocalizationService>().GetResourceAsync(ResourceKey).GetAwaiter().GetResult();
     }
 }
 
