@@ -1,6 +1,7 @@
 // Example host: the storefront pages (a category page with product boxes and a product page), each
 // placing the active widget plug-ins' view components; and a product price update that publishes
-// the product-updated event, as the host's catalog admin does.
+// the product-updated event, as the host's catalog admin does; and the admin page with each installed
+// plug-in's admin menu and Configure link.
 using Microsoft.AspNetCore.Mvc;
 using Nop.Core.Domain.Catalog;
 using Nop.Core.Domain.Cms;
@@ -8,6 +9,7 @@ using Nop.Core.Events;
 using Nop.Data;
 using Nop.Services.Cms;
 using Nop.Services.Plugins;
+using Nop.Web.Framework.Menu;
 using ObneRia.Nop.Framework.Plugin;
 
 namespace ExampleHost;
@@ -41,6 +43,20 @@ public class HomeController(IRepository<Product> productRepository, WidgetSettin
         await productRepository.UpdateAsync(product);
         await eventPublisher.EntityUpdatedAsync(product);
         return Ok();
+    }
+
+    [HttpGet("Admin")]
+    public async Task<IActionResult> Admin([FromServices] HostPluginSettings hostPluginSettings)
+    {
+        var menus = new List<(SiteMapNode Menu, string ConfigurationUrl)>();
+        foreach (var plugin in plugins.Where(p => p is BaseAdminWidgetPluginnorveRia widget && hostPluginSettings.InstalledPlugins.Contains(widget.SystemName)))
+        {
+            var root = new SiteMapNode();
+            if (plugin is IAdminMenuPlugin menuPlugin)
+                await menuPlugin.ManageSiteMapAsync(root);
+            menus.Add((root, plugin.GetConfigurationPageUrl()));
+        }
+        return View(menus);
     }
 
     private List<string> Widgets() => plugins.OfType<BaseAdminWidgetPluginnorveRia>()

@@ -1,5 +1,5 @@
 // Stand-in for the maker's ObneRia.Nop.Framework library: the admin widget plug-in base with its
-// install/uninstall flow (with the import of the plug-in's resource file) and warnings, and the menu item and warnings types it uses.
+// install/uninstall flow (with the import of the plug-in's resource file), admin menu and warnings, and the menu item and warnings types it uses.
 using Microsoft.Extensions.DependencyInjection;
 using Nop.Core;
 using System.Xml.Linq;
@@ -10,7 +10,9 @@ using Nop.Core.Infrastructure;
 using Nop.Data.Migrations;
 using Nop.Services.Cms;
 using Nop.Services.Configuration;
+using Nop.Services.Localization;
 using Nop.Services.Plugins;
+using Nop.Web.Framework.Menu;
 using ObneRia.Nop.Framework.Areas.Admin.Models;
 
 namespace ObneRia.Nop.Framework.Areas.Admin.Models
@@ -34,7 +36,7 @@ namespace ObneRia.Nop.Framework.Plugin
     /// their defaults, imports its folder's Resources.xml and then runs the plug-in's own steps; uninstall runs them in reverse.
     /// </summary>
     public abstract class BaseAdminWidgetPluginnorveRia(IList<MenuItemnorveRia> menuItems, string resourceName, string systemName,
-        bool isTrialVersion, string urlInStore) : BasePlugin, IWidgetPlugin
+        bool isTrialVersion, string urlInStore) : BasePlugin, IWidgetPlugin, IAdminMenuPlugin
     {
         public IList<MenuItemnorveRia> MenuItems { get; } = menuItems;
         public string ResourceName { get; } = resourceName;
@@ -45,6 +47,21 @@ namespace ObneRia.Nop.Framework.Plugin
         protected string StoreLocation => EngineContext.Current.Resolve<IWebHelper>().GetStoreLocation();
 
         public abstract string GetWidgetViewComponentName(string widgetZone);
+
+        /// <summary>Adds one node titled by the ResourceName resource, with a child per menu item under Admin/.</summary>
+        public async Task ManageSiteMapAsync(SiteMapNode rootNode)
+        {
+            var localizationService = EngineContext.Current.Resolve<ILocalizationService>();
+            var node = new SiteMapNode { SystemName = SystemName, Title = await localizationService.GetResourceAsync(ResourceName) };
+            foreach (var item in MenuItems)
+                node.ChildNodes.Add(new SiteMapNode
+                {
+                    SystemName = $"{SystemName}.{item.SubMenuRelativePath}",
+                    Title = await localizationService.GetResourceAsync(item.SubMenuName),
+                    Url = $"{StoreLocation}Admin/{item.SubMenuRelativePath}"
+                });
+            rootNode.ChildNodes.Add(node);
+        }
 
         public override async Task InstallAsync()
         {

@@ -304,4 +304,15 @@ public class JobTests(HostFixture host)
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
         Assert.Equal("", await response.Content.ReadAsStringAsync());
     }
+
+    [Fact]
+    public async Task Admin_page_shows_the_plugin_menu_and_configure_link_and_each_opens_its_screen()
+    {
+        var links = System.Text.RegularExpressions.Regex.Matches(await host.Client.GetStringAsync("/Admin"), "<a href=\"http://localhost/([^\"]*)\">([^<]*)</a>")
+            .Select(m => (m.Groups[2].Value, m.Groups[1].Value)).ToList();
+        Assert.Equal([("Settings", "Admin/ProductRibbonsAdmin/Settings"), ("Ribbons", "Admin/ProductRibbonsAdmin/List"),
+            ("Ribbon images", "Admin/ProductRibbonsAdmin/AddDeleteProductRibbonPicture"), ("Configure", "Admin/ProductRibbonsAdmin/Settings")], links);
+        foreach (var (_, url) in links)
+            Assert.Equal(HttpStatusCode.OK, (await host.Client.GetAsync(url)).StatusCode);
+    }
 }

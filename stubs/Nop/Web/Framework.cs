@@ -1,5 +1,5 @@
 // Stand-in for nopCommerce's Nop.Web.Framework: base controller, form-button filter, the base
-// models and grid helpers, the localized display-name attribute, the validator helper and the
+// models and grid helpers, the localized display-name attribute, the admin menu plug-in contract, the validator helper and the
 // validation filter that runs FluentValidation validators on bound models.
 using System.Collections;
 using System.ComponentModel;
@@ -157,5 +157,23 @@ namespace Nop.Web.Framework.Mvc.Routing
     public interface IRouteProvider
     {
         void RegisterRoutes(IEndpointRouteBuilder endpointRouteBuilder);
+    }
+}
+
+namespace Nop.Web.Framework.Menu
+{
+    /// <summary>A node of the admin menu: a title, a URL and the nodes below it.</summary>
+    public class SiteMapNode
+    {
+        public string SystemName { get; set; }
+        public string Title { get; set; }
+        public string Url { get; set; }
+        public IList<SiteMapNode> ChildNodes { get; set; } = new List<SiteMapNode>();
+    }
+
+    /// <summary>A plug-in that adds its own nodes to the admin menu.</summary>
+    public interface IAdminMenuPlugin
+    {
+        Task ManageSiteMapAsync(SiteMapNode rootNode);
     }
 }
