@@ -175,9 +175,9 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Controllers
                 // Check the ribbon for the product SAID -> This is a product page
                 foreach (var productRibbon in productRibbons)
                 {
-                    // ProductPageId of zero or less means there is no product page. The check
-                    // comes first so CheckCondition is never called for it.
-                    if (model.ProductPageId > 0 && CheckCondition(productRibbon, productPage, customer))
+                    // ProductPageId of zero or less, or one that names no product, means there is no
+                    // product page. The check comes first so CheckCondition is never called for it.
+                    if (model.ProductPageId > 0 && productPage != null && CheckCondition(productRibbon, productPage, customer))
                     {
                         PrepareProductPageRibbonModel(productRibbon, productPage, productRibbonModel);
 

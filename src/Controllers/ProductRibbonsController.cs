@@ -187,10 +187,11 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Controllers
                 }
 
                 // Product-page ribbons go into the same model list as the category-page ones. When
-                // ProductPageId is zero or negative, the loop runs but adds nothing.
+                // ProductPageId is zero or negative, or names no product, the loop runs but adds
+                // nothing.
                 foreach (var productRibbon in productRibbons)
                 {
-                    if (model.ProductPageId > 0)
+                    if (model.ProductPageId > 0 && productPage != null)
                     {
                         var checkCondition = await CheckConditionAsync(productRibbon, productPage, customer);
 

@@ -132,7 +132,7 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Infrastructure
                     var pictureId = this._pictureService.InsertPicture(
                         File.ReadAllBytes(filePath),
                         mimeType,
-                        this._pictureService.GetPictureSeName(filePath),
+                        this._pictureService.GetPictureSeName(Path.GetFileNameWithoutExtension(filePath)),
                         null,
                         null,
                         true,

@@ -135,8 +135,8 @@ public class ProductRibbonsPlugin : BaseAdminWidgetPluginnorveRia
             // The MIME type comes from the file extension, for example .png gives image/png.
             new FileExtensionContentTypeProvider().TryGetContentType(imagePath, out var imageMimeType);
 
-            // The whole file is read into memory, and the SEO name is derived from its path.
-            Picture picture = await _pictureService.InsertPictureAsync(System.IO.File.ReadAllBytes(imagePath), imageMimeType, await _pictureService.GetPictureSeNameAsync(imagePath));
+            // The whole file is read into memory, and the SEO name is derived from its file name.
+            Picture picture = await _pictureService.InsertPictureAsync(System.IO.File.ReadAllBytes(imagePath), imageMimeType, await _pictureService.GetPictureSeNameAsync(System.IO.Path.GetFileNameWithoutExtension(imagePath)));
             // The ribbon picture row stores only the new picture's id, which links the ribbon to
             // the stored picture.
             RibbonPicture ribbonPicture = new RibbonPicture { PictureId = picture.Id };

@@ -173,13 +173,13 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Services
                 .Table
                 .FirstOrDefault(x => x.ProductRibbonId == productRibbon.Id);
 
-            // Only the first matching page ribbon of each kind is deleted. The deleted event is
-            // raised for the parent ribbon, so one call can publish it up to three times.
+            // Only the first matching page ribbon of each kind is deleted, and each one raises its
+            // own deleted event.
             if (productPageRibbon != null)
             {
                 this._productPageRibbonRepository.Delete(productPageRibbon);
 
-                this._eventPublisher.EntityDeleted(productRibbon);
+                this._eventPublisher.EntityDeleted(productPageRibbon);
             }
 
             // Delete category page ribbon
@@ -191,7 +191,7 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Services
             {
                 this._categoryPageRibbonRepository.Delete(categoryPageRibbon);
 
-                this._eventPublisher.EntityDeleted(productRibbon);
+                this._eventPublisher.EntityDeleted(categoryPageRibbon);
             }
 
             // Finally, delete a product ribbon

@@ -143,16 +143,14 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Services
 			if (productPageRibbon is not null)
 			{
 				await _productPageRibbonRepository.DeleteAsync(productPageRibbon);
-				// This publishes the ribbon's deleted event, not the settings row's, so one delete
-				// can raise the ribbon's deleted event up to three times.
-				await _eventPublisher.EntityDeletedAsync(productRibbon);
+				await _eventPublisher.EntityDeletedAsync(productPageRibbon);
 			}
 
 			var categoryPageRibbon = _categoryPageRibbonRepository.Table.FirstOrDefault(x => x.ProductRibbonId == productRibbon.Id);
 			if (categoryPageRibbon is not null)
 			{
 				await _categoryPageRibbonRepository.DeleteAsync(categoryPageRibbon);
-				await _eventPublisher.EntityDeletedAsync(productRibbon);
+				await _eventPublisher.EntityDeletedAsync(categoryPageRibbon);
 			}
 
 			// The ribbon row is deleted last, after its linked settings rows.

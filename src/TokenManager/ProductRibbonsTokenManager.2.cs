@@ -181,9 +181,8 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.TokenManager
 
             if (specialPriceEndDate.HasValue)
             {
-                // The current time is converted into the store's default time zone before
-                // subtracting, so the end date is treated as being in that zone.
-                var nowUtc = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, this._dateTimeHelper.DefaultStoreTimeZone);
+                // The end date is in UTC, so the current UTC time is subtracted from it.
+                var nowUtc = DateTime.UtcNow;
 
                 var difference = specialPriceEndDate.Value - nowUtc;
                 // The casts truncate toward zero, so 23.9 hours counts as 0 days and falls through

@@ -179,21 +179,23 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Controllers
             // A ribbon without a name is not saved and the form is shown again.
             if (string.IsNullOrEmpty(productRibbonModel.RibbonGeneralInformation.Name))
             {
+                productRibbonModel.CategoryPageRibbon.AvailablePositions = this.GetAvailablePositions();
+                productRibbonModel.ProductPageRibbon.AvailablePositions = this.GetAvailablePositions();
                 return this.View("Create", productRibbonModel);
             }
 
             var productRibbon = productRibbonModel.RibbonGeneralInformation.ToEntity();
             var categoryPageRibbon = productRibbonModel.CategoryPageRibbon.ToEntity();
             // The form sends 0 when no picture is chosen.
-            if (productRibbonModel.CategoryPageRibbon.PictureId == 0)
+            if (categoryPageRibbon.PictureId == 0)
             {
-                productRibbonModel.CategoryPageRibbon.PictureId = null;
+                categoryPageRibbon.PictureId = null;
             }
 
             var productPageRibbon = productRibbonModel.ProductPageRibbon.ToEntity();
-            if (productRibbonModel.ProductPageRibbon.PictureId == 0)
+            if (productPageRibbon.PictureId == 0)
             {
-                productRibbonModel.ProductPageRibbon.PictureId = null;
+                productPageRibbon.PictureId = null;
             }
 
             this._productRibbonService.InsertProductRibbon(productRibbon, categoryPageRibbon, productPageRibbon);
@@ -289,6 +291,10 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Controllers
             var productRibbon = this._productRibbonService.GetProductRibbonById(id);
             var categoryPageRibbon = this._productRibbonService.GetCategoryPageRibbonByProductRibbonId(id);
             var productPageRibbon = this._productRibbonService.GetProductPageRibbonByProductRibbonId(id);
+            if (productRibbon == null)
+            {
+                return this.RedirectToAction("List");
+            }
 
             var ribbonModel = new ProductRibbonModel
             {

@@ -312,6 +312,10 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Controllers
             ProductRibbon productRibbon = await this._productRibbonService.GetProductRibbonByIdAsync(id);
             CategoryPageRibbon categoryPageRibbon = await this._productRibbonService.GetCategoryPageRibbonByProductRibbonIdAsync(id);
             ProductPageRibbon productPageRibbon = await this._productRibbonService.GetProductPageRibbonByProductRibbonIdAsync(id);
+            if (productRibbon is null)
+            {
+                return this.RedirectToAction("List");
+            }
 
             ProductRibbonModel model = new()
             {

@@ -104,15 +104,23 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Factories
             if (picture != null)
             {
                 var pictureBinary = this._pictureService.LoadPictureBinary(picture);
-                // The image is disposed when this block ends. Only its pixel size is kept.
-                using (var image = Image.Load(pictureBinary, out format))
+                // The image is disposed when this block ends. Only its pixel size is kept. Empty or
+                // undecodable bytes leave the dictionary empty.
+                try
                 {
-                    string pictureHeight = image.Height + "px";
-                    string pictureWidth = image.Width + "px";
+                    using (var image = Image.Load(pictureBinary, out format))
+                    {
+                        string pictureHeight = image.Height + "px";
+                        string pictureWidth = image.Width + "px";
 
-                    pictureDimensions.Add("height", pictureHeight);
-                    pictureDimensions.Add("width", pictureWidth);
+                        pictureDimensions.Add("height", pictureHeight);
+                        pictureDimensions.Add("width", pictureWidth);
 
+                        return pictureDimensions;
+                    }
+                }
+                catch
+                {
                     return pictureDimensions;
                 }
             }
