@@ -5,6 +5,7 @@
  */
 using Microsoft.AspNetCore.Mvc;
 using ObneRia.Nop.Plugins.ProductRibbons.Domain;
+using ObneRia.Nop.Plugins.ProductRibbons.Infrastructure.Constants;
 
 namespace ObneRia.Nop.Plugins.ProductRibbons.Components;
 
@@ -32,6 +33,6 @@ public class ProductRibbonsComponent : ViewComponent
             return Content(string.Empty);
         }
 
-        return View("NopProductRibbons");
+        return View(Views.NopProductRibbons);
     }
 }

@@ -213,7 +213,7 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Controllers
             });
 
             // On a cache hit the factory is not run and the stored model is rendered as it is.
-            return PartialView("ProductRibbonsHtml", ribbonsModel);
+            return PartialView(Constants.Views.ViewProductRibbonsHtml, ribbonsModel);
         }
 
         #endregion

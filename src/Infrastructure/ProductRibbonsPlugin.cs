@@ -90,9 +90,9 @@ public class ProductRibbonsPlugin : BaseAdminWidgetPluginnorveRia
 
         // The Contains check stops a reinstall from adding a duplicate name, and the setting is
         // saved only when the list changed.
-        if (!_widgetSettings.ActiveWidgetSystemNames.Contains("ObneRia.Nop.Plugins.ProductRibbons"))
+        if (!_widgetSettings.ActiveWidgetSystemNames.Contains(Constants.Plugin.SystemName))
         {
-            _widgetSettings.ActiveWidgetSystemNames.Add("ObneRia.Nop.Plugins.ProductRibbons");
+            _widgetSettings.ActiveWidgetSystemNames.Add(Constants.Plugin.SystemName);
             await _settingService.SaveSettingAsync(_widgetSettings);
         }
 

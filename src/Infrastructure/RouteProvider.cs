@@ -11,7 +11,7 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Infrastructure;
 public class RouteProvider : BaseRouteProvider
 {
 
-    protected override string PluginSystemName => "ObneRia.Nop.Plugins.ProductRibbons";
+    protected override string PluginSystemName => Constants.Plugin.SystemName;
 
     public RouteProvider()
         : base(true)

@@ -11,6 +11,7 @@ using Nop.Services.Catalog;
 using Nop.Services.Helpers;
 using Nop.Services.Localization;
 using ObneRia.Nop.Conditions.Services;
+using ObneRia.Nop.Plugins.ProductRibbons.Infrastructure.Constants;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -52,12 +53,12 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.TokenManager
 			_dateTimeHelper = dateTimeHelper;
 			_productTokensToModelExpressionsDictionary = new Dictionary<string, Func<Product, Task<string>>>
 			{
-				{ "${product-quantity}", GetProductQuantityAsync },
-				{ "${max-discount-value}", GetMaxDiscountValueAsync },
-				{ "${max-discount-percentage}", GetMaxDiscountPercentageAsync },
-				{ "${old-price-new-price-difference-value}", GetOldPriceNewPriceDifferenceValueAsync},
-				{ "${old-price-new-price-difference-percentage}", GetOldPriceNewPriceDifferencePercentageAsync},
-				{ "${special-price-expires-in}", GetSpecialPriceExpiresInAsync}
+				{ Tokens.TokenProductQuantity, GetProductQuantityAsync },
+				{ Tokens.TokenMaxDiscountValue, GetMaxDiscountValueAsync },
+				{ Tokens.TokenMaxDiscountPercentage, GetMaxDiscountPercentageAsync },
+				{ Tokens.TokenOldPriceNewPriceDiffValue, GetOldPriceNewPriceDifferenceValueAsync},
+				{ Tokens.TokenOldPriceNewPriceDiffPercentage, GetOldPriceNewPriceDifferencePercentageAsync},
+				{ Tokens.TokenSpecialPriceExpiresIn, GetSpecialPriceExpiresInAsync}
 			};
 		}
 

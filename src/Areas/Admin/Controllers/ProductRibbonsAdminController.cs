@@ -27,6 +27,7 @@ using ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Extensions;
 using ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Factories;
 using ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Models;
 using ObneRia.Nop.Plugins.ProductRibbons.Domain;
+using Constants = ObneRia.Nop.Plugins.ProductRibbons.Infrastructure.Constants;
 using ObneRia.Nop.Plugins.ProductRibbons.Services;
 using System;
 using System.Collections.Generic;
@@ -108,7 +109,7 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Controllers
             model.ActiveStoreScopeConfiguration = storeScope;
             // The checkbox shows as on only when the stored flag is true and the widget is also
             // active, so an active flag on an inactive widget reads as off.
-            model.Enabled = model.Enabled && _widgetSettings.ActiveWidgetSystemNames.Contains("ObneRia.Nop.Plugins.ProductRibbons");
+            model.Enabled = model.Enabled && _widgetSettings.ActiveWidgetSystemNames.Contains(Constants.Plugin.SystemName);
 
             // Scope 0 means the all-stores configuration. Per-store override flags matter only for
             // a chosen store, so each one records whether that store has its own stored value for
@@ -138,11 +139,11 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Controllers
             }
 
             // Enable / Diable plugin
-            if (model.Enabled && !_widgetSettings.ActiveWidgetSystemNames.Contains("ObneRia.Nop.Plugins.ProductRibbons"))
+            if (model.Enabled && !_widgetSettings.ActiveWidgetSystemNames.Contains(Constants.Plugin.SystemName))
             {
                 // Activating the widget is saved at once through the global WidgetSettings, not
                 // per store.
-                _widgetSettings.ActiveWidgetSystemNames.Add("ObneRia.Nop.Plugins.ProductRibbons");
+                _widgetSettings.ActiveWidgetSystemNames.Add(Constants.Plugin.SystemName);
                 await this._settingService.SaveSettingAsync(_widgetSettings);
             }
 
