@@ -107,7 +107,7 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Controllers
                 return new EmptyResult();
             }
 
-            var categoryPageIdsStringCollection = string.Empty;
+            var categoryPageIdsString = string.Empty;
 
             var customer = await _workContext.GetCurrentCustomerAsync();
 
@@ -116,7 +116,7 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Controllers
             // renders the same products.
             if (model.CategoryPageIds != null)
             {
-                categoryPageIdsStringCollection = string.Join(", ", model.CategoryPageIds);
+                categoryPageIdsString = string.Join(", ", model.CategoryPageIds);
             }
 
             // Customer and role ids, the requested ids, store, language, currency and the HTTPS
@@ -125,7 +125,7 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Controllers
             var cacheKey = StaticCacheManager.PrepareKeyForDefaultCache(Constants.CacheKeys.ProductRibbonsRibbonsModelCacheKey,
                     customer.Id,
                     await CustomerService.GetCustomerRoleIdsAsync(customer),
-                    categoryPageIdsStringCollection,
+                    categoryPageIdsString,
                     model.ProductPageId,
                     (await _storeContext.GetCurrentStoreAsync()).Id,
                     (await _workContext.GetWorkingLanguageAsync()).Id,

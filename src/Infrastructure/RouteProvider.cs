@@ -24,11 +24,11 @@ public class RouteProvider : BaseRouteProvider
 
         // The base language pattern is placed before the path, so this route carries the same
         // language segment as the others.
-        string getRouteLanguagePattern = await GetRouteLanguagePatternAsync(routes);
+        string routeLanguagePattern = await GetRouteLanguagePatternAsync(routes);
 
         routes.MapControllerRoute(
             "RetrieveProductRibbons",
-            $"{getRouteLanguagePattern}RetrieveProductRibbons/",
+            $"{routeLanguagePattern}RetrieveProductRibbons/",
             new { controller = "ProductRibbons", action = "RetrieveProductRibbons" });
     }
 }

@@ -8,7 +8,6 @@
 using Nop.Core;
 using Nop.Core.Domain.Catalog;
 using Nop.Services.Catalog;
-using Nop.Services.Helpers;
 using Nop.Services.Localization;
 using ObneRia.Nop.Conditions.Services;
 using ObneRia.Nop.Plugins.ProductRibbons.Infrastructure.Constants;
@@ -33,7 +32,6 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.TokenManager
 		/// that produces its replacement text for a given product.
 		/// </summary>
 		private readonly IDictionary<string, Func<Product, Task<string>>> _productTokensToModelExpressionsDictionary;
-		private readonly IDateTimeHelper _dateTimeHelper;
 
 		public ProductRibbonsTokenManager(
 			IProductService productService,
@@ -41,8 +39,7 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.TokenManager
 			IWorkContext workContext,
 			ILocalizationService localizationService,
 			IPriceFormatter priceFormatter,
-			IProductPriceService productPriceService,
-			IDateTimeHelper dateTimeHelper)
+			IProductPriceService productPriceService)
 		{
 			_localizationService = localizationService;
 			_productService = productService;
@@ -50,7 +47,6 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.TokenManager
 			_workContext = workContext;
 			_priceFormatter = priceFormatter;
 			_productPriceService = productPriceService;
-			_dateTimeHelper = dateTimeHelper;
 			_productTokensToModelExpressionsDictionary = new Dictionary<string, Func<Product, Task<string>>>
 			{
 				{ Tokens.TokenProductQuantity, GetProductQuantityAsync },
@@ -148,14 +144,14 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.TokenManager
 			{
 				// The filter already loads each candidate's tier price, and the tier price of the
 				// chosen product is loaded again below to read its end date.
-				var associatedProducts = await (await _productService
+				var associatedProduct = await (await _productService
 					.GetAssociatedProductsAsync(product.Id, currentStore.Id)).ToAsyncEnumerable()
 					.WhereAwait(async ap => await _productService
 						.GetPreferredTierPriceAsync(ap, currentCustomer, currentStore.Id, 1) != null).FirstOrDefaultAsync();
 
-				if (associatedProducts != null)
+				if (associatedProduct != null)
 				{
-					var productAssociatedProductTierPrice = await _productService.GetPreferredTierPriceAsync(associatedProducts, currentCustomer, currentStore.Id, 1);
+					var productAssociatedProductTierPrice = await _productService.GetPreferredTierPriceAsync(associatedProduct, currentCustomer, currentStore.Id, 1);
 					if (productAssociatedProductTierPrice != null)
 					{
 						productSpecialPriceEndDate = productAssociatedProductTierPrice.EndDateTimeUtc;
@@ -185,55 +181,54 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.TokenManager
 			if (specialPriceEndDate.HasValue)
 			{
 				// The end date is in UTC, so the current UTC time is subtracted from it.
-				var now = DateTime.UtcNow;
-				TimeSpan specialPriceExpireDate = (TimeSpan)(specialPriceEndDate.Value - now);
+				TimeSpan timeLeft = specialPriceEndDate.Value - DateTime.UtcNow;
 
-				var days = (int)specialPriceExpireDate.TotalDays;
+				var days = (int)timeLeft.TotalDays;
 				if (days < 1)
 				{
-					var hours = (int)specialPriceExpireDate.TotalHours;
+					var hours = (int)timeLeft.TotalHours;
 					if (hours < 1)
 					{
-						var minutes = (int)specialPriceExpireDate.TotalMinutes;
+						var minutes = (int)timeLeft.TotalMinutes;
 						if (minutes < 1)
 						{
-							var seconds = (int)specialPriceExpireDate.TotalSeconds;
+							var seconds = (int)timeLeft.TotalSeconds;
 
 							// The plural form is always built first and is then replaced by the
 							// singular resource when the count is exactly 1.
-							specialPriceExpiresIn = await FormatPriceAsync("Seconds", seconds);
+							specialPriceExpiresIn = await FormatExpiresInAsync("Seconds", seconds);
 
 							if (seconds == 1)
 							{
-								specialPriceExpiresIn = await FormatPriceAsync("OneSecond", seconds);
+								specialPriceExpiresIn = await FormatExpiresInAsync("OneSecond", seconds);
 							}
 						}
 						else
 						{
-							specialPriceExpiresIn = await FormatPriceAsync("Minutes", minutes);
+							specialPriceExpiresIn = await FormatExpiresInAsync("Minutes", minutes);
 
 							if (minutes == 1)
 							{
-								specialPriceExpiresIn = await FormatPriceAsync("OneMinute", minutes);
+								specialPriceExpiresIn = await FormatExpiresInAsync("OneMinute", minutes);
 							}
 						}
 					}
 					else
 					{
-						specialPriceExpiresIn = await FormatPriceAsync("Hours", hours);
+						specialPriceExpiresIn = await FormatExpiresInAsync("Hours", hours);
 
 						if (hours == 1)
 						{
-							specialPriceExpiresIn = await FormatPriceAsync("OneHour", hours);
+							specialPriceExpiresIn = await FormatExpiresInAsync("OneHour", hours);
 						}
 					}
 				}
 				else
 				{
-					specialPriceExpiresIn = await FormatPriceAsync("Days", days);
+					specialPriceExpiresIn = await FormatExpiresInAsync("Days", days);
 					if (days == 1)
 					{
-						specialPriceExpiresIn = await FormatPriceAsync("OneDay", days);
+						specialPriceExpiresIn = await FormatExpiresInAsync("OneDay", days);
 					}
 				}
 			}
@@ -245,11 +240,11 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.TokenManager
 		/// Looks up the localized unit word under the SpecialPriceTokenExpiresIn resource prefix
 		/// and puts the number before it, for example "3 " followed by the Days resource.
 		/// </summary>
-		private async Task<string> FormatPriceAsync(string resource, int value)
+		private async Task<string> FormatExpiresInAsync(string resource, int value)
 		{
-			var localisedResourceWordToFormatAValue = await _localizationService.GetResourceAsync($"ObneRia.ProductRibbons.Admin.SpecialPriceTokenExpiresIn.{resource}");
+			var localizedUnit = await _localizationService.GetResourceAsync($"ObneRia.ProductRibbons.Admin.SpecialPriceTokenExpiresIn.{resource}");
 
-			return $"{value} {localisedResourceWordToFormatAValue}";
+			return $"{value} {localizedUnit}";
 		}
 	}
 }

@@ -138,7 +138,7 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Controllers
                 return this.View("Settings", model);
             }
 
-            // Enable / Diable plugin
+            // Enable plugin
             if (model.Enabled && !_widgetSettings.ActiveWidgetSystemNames.Contains(Constants.Plugin.SystemName))
             {
                 // Activating the widget is saved at once through the global WidgetSettings, not

@@ -51,16 +51,16 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Factories
         /// </summary>
         public async Task<IList<ProductRibbonAdminModel>> PrepareListModelAsync()
         {
-            var productsWithRibbons = (await _productRibbonService.GetAllProductRibbonsAsync()).ToList();
+            var productRibbons = (await _productRibbonService.GetAllProductRibbonsAsync()).ToList();
 
-            var model = await productsWithRibbons.SelectAwait(async pr =>
+            var model = await productRibbons.SelectAwait(async pr =>
             {
                 // A ribbon with no category-page or product-page record gives a null model here,
                 // and the initialiser below turns that into an empty text.
-                var productCategoryRibbonModel =
+                var categoryPageRibbonModel =
                     (await _productRibbonService.GetCategoryPageRibbonByProductRibbonIdAsync(pr.Id))
                     .ToModel();
-                var productProductPageRibbon =
+                var productPageRibbonModel =
                     (await _productRibbonService.GetProductPageRibbonByProductRibbonIdAsync(pr.Id))
                     .ToModel();
 
@@ -68,12 +68,12 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Factories
                 {
                     Id = pr.Id,
                     RibbonName = pr.Name,
-                    CategoryRibbonText = productCategoryRibbonModel == null
+                    CategoryRibbonText = categoryPageRibbonModel == null
                         ? string.Empty
-                        : productCategoryRibbonModel.Text,
-                    ProductRibbonText = productProductPageRibbon == null
+                        : categoryPageRibbonModel.Text,
+                    ProductRibbonText = productPageRibbonModel == null
                         ? string.Empty
-                        : productProductPageRibbon.Text,
+                        : productPageRibbonModel.Text,
                     Priority = pr.Priority,
                     Enabled = pr.Enabled
                 };
@@ -87,14 +87,13 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Factories
         /// </summary>
         public async Task<IList<RibbonPictureModel>> PrepareRibbonPictureModelsAsync()
         {
-            var instanceRibbons = await _productRibbonService.GetAllRibbonPicturesAsync();
+            var ribbonPictures = await _productRibbonService.GetAllRibbonPicturesAsync();
 
-            var model = await instanceRibbons
+            var model = await ribbonPictures
                 .OrderByDescending(rp => rp.Id)
                 .SelectAwait(async ri =>
                 {
-                    var picture = await _productRibbonService.GetRibbonPictureByIdAsync(ri.PictureId);
-                    var ribbonPictureInstance = new RibbonPictureModel
+                    var ribbonPictureModel = new RibbonPictureModel
                     {
                         Id = ri.Id,
                         PictureId = ri.PictureId,
@@ -108,15 +107,15 @@ namespace ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Factories
 
                     if (pictureDimensions.ContainsKey("height"))
                     {
-                        ribbonPictureInstance.PictureHeight = pictureDimensions["height"];
+                        ribbonPictureModel.PictureHeight = pictureDimensions["height"];
                     }
 
                     if (pictureDimensions.ContainsKey("width"))
                     {
-                        ribbonPictureInstance.PictureWidth = pictureDimensions["width"];
+                        ribbonPictureModel.PictureWidth = pictureDimensions["width"];
                     }
 
-                    return ribbonPictureInstance;
+                    return ribbonPictureModel;
                 }).ToListAsync();
 
             return model;
