@@ -8,7 +8,6 @@ using Nop.Web.Framework.Models;
 using Nop.Web.Framework.Mvc.ModelBinding;
 using System;
 using System.ComponentModel.DataAnnotations;
-using System.Text.Json.Serialization;
 
 namespace ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Models {
     public record ProductRibbonGeneralInformationModel : BaseNopEntityModel

@@ -7,8 +7,6 @@
 using Nop.Web.Framework.Models;
 using Nop.Web.Framework.Mvc.ModelBinding;
 using ObneRia.Nop.Framework.Areas.Admin.Models;
-using System.Text.Encodings.Web;
-using System.Text.Json.Serialization;
 
 namespace ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Models {
     public record ProductRibbonModel : BaseNopEntityModel

@@ -2,7 +2,6 @@
  * Paged result of RibbonPictureModel rows; all paging fields come from BasePagedListModel.
  */
 using Nop.Web.Framework.Models;
-using System.Text.Json.Serialization;
 
 namespace ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Models {
     public record RibbonPictureListModel : BasePagedListModel<RibbonPictureModel>

@@ -2,7 +2,6 @@
  * Search input for the ribbon picture list, carrying only the paging fields it inherits.
  */
 using Nop.Web.Framework.Models;
-using System.Text.Json.Serialization;
 
 namespace ObneRia.Nop.Plugins.ProductRibbons.Areas.Admin.Models {
     public record RibbonPictureSearchModel : BaseSearchModel
